@@ -1,0 +1,75 @@
+using System;
+
+namespace Brivodex
+{
+  /// <summary>
+  /// Declares the same input and output as MDExpectationMaximizationConfig, but nothing here sets
+  /// the output.
+  /// </summary>
+  public class MDHopfieldConfig : IConfiguration
+  {
+    public void Configure(ConfigBuilder confBuilder)
+    {
+
+      confBuilder.DeclareInput("Dataset", new Type[] { typeof(IDataTable) }, false);
+      confBuilder.DeclareOutput("DataSet", "FilledDataTable", new Type[] { typeof(IDataTable) });
+    }
+
+    public object Clone()
+    {
+      MDHopfieldConfig C = new MDHopfieldConfig();
+      return C;
+    }
+  }
+
+  // MDHopfield MACHINE
+  [MachineAttribute("MDHopfield", typeof(MDHopfieldConfig))]
+  public class MDHopfield : IMachine
+  {
+    private IMachineBase modelBase;
+    private FeatureStat[] fs;
+
+    private IDataTable dataTable;
+    private float[,] values;
+
+    public void SetMachineBase(IMachineBase _modelBase)
+    {
+      modelBase = _modelBase;
+    }
+
+    public void Run(ref bool shouldTerminate)
+    {
+      IDataTable dataset = modelBase.GetInput("Dataset") as IDataTable;
+
+      fs = dataset.FeatureStatistics;
+
+      Transform(dataset);
+    }
+
+    public IDataSet Transform(IDataSet dataSet)
+    {
+      dataTable = dataSet as IDataTable;
+
+      IDataTableBuilder tableBuilder = (IDataTableBuilder)dataTable.GetBuilder();
+      tableBuilder.CloneFrom(dataTable);
+
+      values = tableBuilder.Values;
+      bool[,] mask = tableBuilder.Missing; //rows are instances and columns are Features and bool shows that the value is missing or not
+
+      for (int i = 0; i < dataTable.InstanceCount; i++)
+      {
+        for (int j = 0; j < dataTable.FeaturesInfo.Count; j++){
+          // Cells flagged missing are printed with their stored value, so they cannot be told
+          // apart from real data.
+          Console.Write(values[i, j] + " ");
+        }
+        Console.WriteLine();
+      }
+      for (int j = 0; j < dataTable.FeaturesInfo.Count; j++)
+        Console.Write(fs[j].mean + " ");
+
+      return tableBuilder.Build();
+    }
+  }
+
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brivodex
+{
+	/// <summary>
+	/// Configuration for nearest-neighbour filling; count is the number of neighbours used and
+	/// defaults to 8.
+	/// </summary>
+	public class MDkNNConfig : IConfiguration, System.ICloneable
+	{
+		public bool distanceWeight {
+			get { return mDistanceWeight ; }
+			set { mDistanceWeight = value;}
+		}
+		
+		public int count {
+			get { return mCount ; }
+			set { mCount = value;}
+		}
+		 
+
+		public void Configure (ConfigBuilder confBuilder)
+		{
+			confBuilder.DeclareInput ("Dataset", new System.Type[] {typeof (IDataTable)}, false);
+			
+			confBuilder.DeclareOutput ("MissingDataFiller", null,
+			                           new System.Type[] {typeof (IDataSetTransformer)});
+			
+			confBuilder.DeclareOutput ("Dataset", "FilledDataTable",
+			                           new System.Type[] {typeof (IDataTable)});
+			
+		}
+
+		/// <summary>
+		/// The clone gets default settings, not the current count or weighting.
+		/// </summary>
+		public object Clone ()
+		{
+			MDkNNConfig t = new MDkNNConfig ();
+			
+			return t;
+		}
+		#region Private fields
+		bool mDistanceWeight = false;
+		int mCount = 8;
+		#endregion
+	}
+
+	[Machine ("MDkNN", typeof (MDkNNConfig))]
+	public class MDkNN : IMachine, IDataSetTransformer, IOutput, IBrivodex
+	{
+		IMachineBase modelBase;
+		FeatureStat[] fs;
+		int instanceCount;
+		bool distanceWeight;
+		
+		List<entryDistance> distList = new List<entryDistance> ();
+		public class entryDistance
+		{
+			public int mEntry;
+			public float mDistance;
+			public float mWeight; 
+			public entryDistance (int entry, float distance, float weight)
+			{
+				mEntry = entry;
+				mDistance = distance;
+				mWeight = weight;
+			}
+		}
+		float[,] values;
+
+		IDataTable dataTable;
+		IDataTable filledDataTable;
+
+		public void SetMachineBase (IMachineBase _modelBase)
+		{
+			modelBase = _modelBase;
+		}
+
+		public IDataSet FilledDataTable {
+			get {
+				return filledDataTable;
+			}
+		}
+
+		public void Run (ref bool shouldTerminate)
+		{
+			IDataTable dataTable = modelBase.GetInput ("Dataset") as IDataTable;
+			fs = dataTable.FeatureStatistics;
+			filledDataTable = (IDataTable) Transform (dataTable);
+		}
+	
+		/// <summary>
+		/// Builds neighbours for record jj, skipping feature ii from the squared Euclidean distance
+		/// and leaving jj itself out, sorted nearest first.
+		/// </summary>
+		public void fillDistanceTableFor (int jj, int ii)
+		{
+			distList.Clear ();
+			for (int i = 0; i < dataTable.InstanceCount; i++) {
+				float distance = 0.0F;
+				if (i != jj) {
+					for (int j = 0; j < dataTable.FeaturesInfo.Count; j++) {
+						if (j != ii)
+							distance += (values [i, j] - values [jj, j]) * (values [i, j] - values [jj, j]);
+					}
+					// With weighting on, a zero distance gives an infinite weight.
+					distList.Add (new entryDistance (i, distance, distanceWeight ? 1.0F / distance : 1.0F));
+				}
+			}
+			distList.Sort (delegate(entryDistance e1, entryDistance e2) {
+				return e1.mDistance.CompareTo (e2.mDistance);
+			});
+		}	
+		
+		public IDataSet Transform (IDataSet dataSet)
+		{
+			dataTable = dataSet as IDataTable ;
+			distanceWeight = ((MDkNNConfig)modelBase.ConfBase.Configuration).distanceWeight;
+			instanceCount = ((MDkNNConfig)modelBase.ConfBase.Configuration).count;
+			IDataTableBuilder builder = (IDataTableBuilder) dataTable.GetBuilder ();
+			builder.CloneFrom (dataTable);
+			values= builder.Values;
+			bool[,] missings = builder.Missing;
+			
+			for (int i = 0; i < dataTable.InstanceCount; i++){
+				for (int j = 0; j < dataTable.FeaturesInfo.Count; j++){
+					if (missings[i,j] == true)
+					{	
+						fillDistanceTableFor (i, j);		
+						float v = 0.0F;
+						Console.WriteLine("The following "+instanceCount+"instances are closed");
+						// There must be at least count other records, or indexing distList fails.
+						for (int ii =0;ii<instanceCount; ii++){
+							Console.WriteLine("distList["+ii+"] = "+distList[ii].mEntry);
+							// Cells filled earlier in this pass already hold estimates and may
+							// serve as neighbour values.
+							v += values[distList[ii].mEntry,j]*distList[ii].mWeight;
+						}
+						// The sum is divided by count, not by the sum of weights, so with
+						// weighting on this is not a weighted mean.
+						v /=instanceCount;
+						values[i,j] = v;
+						missings[i,j] = false;
+					}	
+				}
+			}
+			return builder.Build ();
+		}
+	}
+}
