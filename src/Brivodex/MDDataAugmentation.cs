@@ -407,6 +407,7 @@ namespace Brivodex
 					for(int j=0; j<uniqPatternCounter[sample].Count; j++){
 						for(int k=0; k<MMatrix[sample].Count; k++){
 							values[uniqPatternCounter[sample][j],MMatrix[sample][k]]=ttempMatrix[0,MMatrix[sample][k]+1];
+							missing[uniqPatternCounter[sample][j],MMatrix[sample][k]]=false;
 							for(int m=0; m<OMatrix[sample].Count; m++){
 								values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=ttempMatrix[OMatrix[sample][m]+1,MMatrix[sample][k]+1]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]];
 							}

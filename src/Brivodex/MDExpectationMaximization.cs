@@ -5,33 +5,9 @@ using System.Collections.Generic;
 
 namespace Brivodex
 {
-  // MDExpectationMaximization CONFIGURATION
-  public class MDExpectationMaximizationConfig : IConfiguration
-  {
-    /// <summary>
-    /// Declares one table input and one table output, "DataSet", read from the FilledDataTable
-    /// property.
-    /// </summary>
-    public void Configure(ConfigBuilder confBuilder)
-    {
-      confBuilder.DeclareInput("Dataset", new Type[] { typeof(IDataTable) }, false);
-      confBuilder.DeclareOutput("DataSet", "FilledDataTable", new Type[] { typeof(IDataTable) });
-    }
-
-    /// <summary>
-    /// The config has no settings, so a fresh instance is a full copy.
-    /// </summary>
-    public object Clone()
-    {
-      MDExpectationMaximizationConfig C = new MDExpectationMaximizationConfig();
-      return C;
-    }
-  }
-
-
   // MDExpectationMaximization MACHINE
   [MachineAttribute("MDExpectationMaximization", typeof(MDExpectationMaximizationConfig))]
-  public class MDExpectationMaximization : IMachine
+  public class MDExpectationMaximization : IMachine, IDataSetTransformer
   {
     private IMachineBase modelBase;
     private FeatureStat[] fs;

@@ -48,7 +48,7 @@ namespace Brivodex
 
   // MDMissingGen MACHINE
   [MachineAttribute("MDMissingGen", typeof(MDMissingGenConfig))]
-  public class MDMissingGen : IMachine
+  public class MDMissingGen : IMachine, IDataSetTransformer
   {
     private IMachineBase modelBase;
 

@@ -18,7 +18,7 @@ namespace TutorialPrg
             Console.WriteLine(dataPath);
 
             Brivodex.ConfigBase data = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test.dat";
+            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = dataPath + "breast-cancer-test.dat";
            
             Brivodex.Capsule dataCapsule = project.Create(data);
             
@@ -53,16 +53,16 @@ namespace TutorialPrg
             // The `as` cast gives null if the output is not a DataTableWithTargets, and the save
             // call then throws.
             Brivodex.IDataTable missingDataTable1 = (Brivodex.IDataTable)missing1Capsule.Machine.GetOutput("Dataset");
-            (missingDataTable1 as Brivodex.DataTableWithTargets).SaveGMDFile("C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test10.dat");
+            (missingDataTable1 as Brivodex.DataTableWithTargets).SaveGMDFile(dataPath + "breast-cancer-test10.dat");
 
             Brivodex.IDataTable missingDataTable2 = (Brivodex.IDataTable)missing2Capsule.Machine.GetOutput("Dataset");
-            (missingDataTable2 as Brivodex.DataTableWithTargets).SaveGMDFile("C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test30.dat");
+            (missingDataTable2 as Brivodex.DataTableWithTargets).SaveGMDFile(dataPath + "breast-cancer-test30.dat");
 
             Brivodex.IDataTable missingDataTable3 = (Brivodex.IDataTable)missing3Capsule.Machine.GetOutput("Dataset");
-            (missingDataTable3 as Brivodex.DataTableWithTargets).SaveGMDFile("C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test50.dat");
+            (missingDataTable3 as Brivodex.DataTableWithTargets).SaveGMDFile(dataPath + "breast-cancer-test50.dat");
 
             Brivodex.IDataTable missingDataTable4 = (Brivodex.IDataTable)missing4Capsule.Machine.GetOutput("Dataset");
-            (missingDataTable4 as Brivodex.DataTableWithTargets).SaveGMDFile("C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test70.dat");
+            (missingDataTable4 as Brivodex.DataTableWithTargets).SaveGMDFile(dataPath + "breast-cancer-test70.dat");
             
             
 
@@ -74,7 +74,7 @@ namespace TutorialPrg
 
            
             Brivodex.ConfigBase data = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test.dat";
+            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = dataPath + "breast-cancer-test.dat";
             Brivodex.Capsule dataCapsule = project.Create(data);
             
 
@@ -91,7 +91,7 @@ namespace TutorialPrg
 
            
             Brivodex.ConfigBase data2 = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data2.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\breast-cancer-test70.dat";
+            ((Brivodex.DataLoaderConfig)data2.Configuration).InputFileName = dataPath + "breast-cancer-test70.dat";
             Brivodex.Capsule data2Capsule = project.Create(data2);
            
            
@@ -116,9 +116,8 @@ namespace TutorialPrg
             Brivodex.IDataTable returnedCapsule = (Brivodex.IDataTable)classTestCapsule.Machine.GetOutput("Class labels");
 
       
-            // A relative name like the ones below would go to the working directory. This absolute
-            // path does not.
-            Brivodex.PlainDTSaver.Save(returnedCapsule, "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\ClassLabels.txt");
+            // With dataPath unset this name, like the ones below, resolves in the working directory.
+            Brivodex.PlainDTSaver.Save(returnedCapsule, dataPath + "ClassLabels.txt");
           
 
             Console.WriteLine("Accuracy: {0}", ((Brivodex.LabelValueRepository)classTestCapsule.Machine.ResultsRepository)["Accuracy"]);
@@ -131,7 +130,7 @@ namespace TutorialPrg
 
            
             Brivodex.ConfigBase data = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\iris.dat";
+            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = dataPath + "iris.dat";
             Console.WriteLine("Path: "+ ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName);
             Brivodex.Capsule dataCapsule = project.Create(data);
             
@@ -150,7 +149,7 @@ namespace TutorialPrg
 
            
             Brivodex.ConfigBase data = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\iris.dat";
+            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = dataPath + "iris.dat";
             Console.WriteLine("Path: "+ ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName);
             Brivodex.Capsule dataCapsule = project.Create(data);
             
@@ -171,7 +170,7 @@ namespace TutorialPrg
 
            
             Brivodex.ConfigBase data = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\iris.dat";
+            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = dataPath + "iris.dat";
             Console.WriteLine("Path: "+ ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName);
             Brivodex.Capsule dataCapsule = project.Create(data);
             
@@ -191,7 +190,7 @@ namespace TutorialPrg
 
 
             Brivodex.ConfigBase data = project.GetConfiguration("GM data loader");
-            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = "C:\\Documents and Settings\\user01\\Pulpit\\MAGISTERKA\\iris.dat";
+            ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName = dataPath + "iris.dat";
             Console.WriteLine("Path: " + ((Brivodex.DataLoaderConfig)data.Configuration).InputFileName);
             Brivodex.Capsule dataCapsule = project.Create(data);
 
@@ -1218,12 +1217,12 @@ namespace TutorialPrg
 		{
 			// Get data1 ready
 			Brivodex.ConfigBase data1 = project.GetConfiguration("GM data loader");
-			(data1.Configuration as Brivodex.DataLoaderConfig).InputFileName = dataPath + "thyroid-TRS.dat";
+			(data1.Configuration as Brivodex.DataLoaderConfig).InputFileName = dataPath + "thyroid-trs.dat";
 			Brivodex.Capsule data1Capsule = project.Create(data1);
 
 			// Get data2 ready
 			Brivodex.ConfigBase data2 = project.GetConfiguration("GM data loader");
-			(data2.Configuration as Brivodex.DataLoaderConfig).InputFileName = dataPath + "thyroid-TES.dat";
+			(data2.Configuration as Brivodex.DataLoaderConfig).InputFileName = dataPath + "thyroid-tes.dat";
 			Brivodex.Capsule data2Capsule = project.Create(data2);
 
 
