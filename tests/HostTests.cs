@@ -38,5 +38,16 @@ namespace Tests
 				Assert.Equal(File.ReadAllLines("hepatitis.dat").Take(2), File.ReadAllLines("saved.dat").Take(2));
 			}
 		}
+
+		[Fact]
+		public void StartFillsTheGapsAndMeasuresTheAccuracy()
+		{
+			using (DataDir d = new DataDir()) {
+				TutorialExpl.MDBasic1Test(d.Project);
+				Assert.Equal(1 + 40, File.ReadAllLines("ClassLabels.txt").Length);
+				double accuracy = DataDir.Number(d.Output.Split('\n').Single(l => l.StartsWith("Accuracy: ")).Substring(10));
+				Assert.InRange(accuracy, 0, 1);
+			}
+		}
 	}
 }
