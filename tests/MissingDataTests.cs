@@ -84,6 +84,11 @@ namespace Tests
 				Assert.Equal(45 + 1, rows.Length);
 				string[] means = rows.Last().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				Assert.Contains(rows, r => r.StartsWith(means[0] + " "));
+				IDataTable loaded;
+				bool[,] missing;
+				float[,] filled = DataDir.Cells((IDataTable)d.Run("NaiveMethodClass", "iris.dat", out loaded).Machine.GetOutput("DataSet"), out missing);
+				Assert.DoesNotContain(true, missing.Cast<bool>());
+				Assert.Equal((float)loaded.FeatureStatistics[0].mean, filled[0, 0]);
 			}
 		}
 
@@ -92,10 +97,13 @@ namespace Tests
 		{
 			using (DataDir d = new DataDir()) {
 				IDataTable loaded;
-				d.Run("MDHopfield", "hepatitis.dat", out loaded);
+				Capsule capsule = d.Run("MDHopfield", "hepatitis.dat", out loaded);
 				string[] lines = d.Output.Split('\n');
 				Assert.Equal(loaded.InstanceCount + 1, lines.Length);
 				Assert.Equal(loaded.FeatureStatistics[0].mean.ToString(), lines.Last().Split(' ')[0]);
+				bool[,] gaps, missing;
+				Assert.Equal(DataDir.Cells(loaded, out gaps), DataDir.Cells((IDataTable)capsule.Machine.GetOutput("DataSet"), out missing));
+				Assert.Equal(gaps, missing);
 			}
 		}
 

@@ -317,7 +317,7 @@ namespace Brivodex
 				float sum=0;
 				for(int k=0; k<MMatrix[sample].Count; k++){
 					if(MMatrix[sample][k]<MMatrix[sample][j]){
-						sum+=(T[MMatrix[sample][k]+1,MMatrix[sample][j]+1]*T[MMatrix[sample][k]+1,MMatrix[sample][j]+1]);
+						sum+=(UMatrix[MMatrix[sample][k]+1,MMatrix[sample][j]+1]*UMatrix[MMatrix[sample][k]+1,MMatrix[sample][j]+1]);
 					}
 				}
 				// A negative remainder makes Math.Sqrt return NaN.
@@ -327,10 +327,10 @@ namespace Brivodex
 						float sum1=0;
 						for(int m=0; m<MMatrix[sample].Count; m++){
 							if(MMatrix[sample][m]<MMatrix[sample][j]){
-								sum1+=(T[MMatrix[sample][m]+1,MMatrix[sample][j]+1]*T[MMatrix[sample][m]+1,MMatrix[sample][k]+1]);
+								sum1+=(UMatrix[MMatrix[sample][m]+1,MMatrix[sample][j]+1]*UMatrix[MMatrix[sample][m]+1,MMatrix[sample][k]+1]);
 							}
 						}
-						UMatrix[MMatrix[sample][j]+1,MMatrix[sample][k]+1]=(1/T[MMatrix[sample][j]+1,MMatrix[sample][j]+1])*(T[MMatrix[sample][j]+1,MMatrix[sample][k]+1]-sum1);
+						UMatrix[MMatrix[sample][j]+1,MMatrix[sample][k]+1]=(1/UMatrix[MMatrix[sample][j]+1,MMatrix[sample][j]+1])*(T[MMatrix[sample][j]+1,MMatrix[sample][k]+1]-sum1);
 					}
 				}
 			}

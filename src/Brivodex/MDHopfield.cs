@@ -3,8 +3,7 @@ using System;
 namespace Brivodex
 {
   /// <summary>
-  /// Declares the same input and output as MDExpectationMaximizationConfig, but nothing here sets
-  /// the output.
+  /// Declares one table input and the "DataSet" output, read from the FilledDataTable property.
   /// </summary>
   public class MDHopfieldConfig : IConfiguration
   {
@@ -32,6 +31,16 @@ namespace Brivodex
     private IDataTable dataTable;
     private float[,] values;
 
+    private IDataTable filledDataTable;
+
+    public IDataSet FilledDataTable
+    {
+      get
+      {
+        return filledDataTable;
+      }
+    }
+
     public void SetMachineBase(IMachineBase _modelBase)
     {
       modelBase = _modelBase;
@@ -43,7 +52,7 @@ namespace Brivodex
 
       fs = dataset.FeatureStatistics;
 
-      Transform(dataset);
+      filledDataTable = (IDataTable)Transform(dataset);
     }
 
     public IDataSet Transform(IDataSet dataSet)

@@ -130,6 +130,7 @@ namespace Brivodex
 					{	
 						fillDistanceTableFor (i, j);		
 						float v = 0.0F;
+						float weights = 0.0F;
 						Console.WriteLine("The following "+instanceCount+"instances are closed");
 						// There must be at least count other records, or indexing distList fails.
 						for (int ii =0;ii<instanceCount; ii++){
@@ -137,10 +138,11 @@ namespace Brivodex
 							// Cells filled earlier in this pass already hold estimates and may
 							// serve as neighbour values.
 							v += values[distList[ii].mEntry,j]*distList[ii].mWeight;
+							weights += distList[ii].mWeight;
 						}
-						// The sum is divided by count, not by the sum of weights, so with
-						// weighting on this is not a weighted mean.
-						v /=instanceCount;
+						// Dividing by the sum of the weights gives the weighted mean; with
+						// weighting off every weight is 1, so this is the plain mean.
+						v /=weights;
 						values[i,j] = v;
 						missings[i,j] = false;
 					}	

@@ -37,12 +37,20 @@ namespace Brivodex
 		}
 
 		FeatureStat[] fs;
+		IDataTable filledDataTable;
+
+		public IDataSet FilledDataTable {
+			get {
+				return filledDataTable;
+			}
+		}
+
 		public void Run (ref bool shouldTerminate)
 		{	
 			IDataTable dataTable = modelBase.GetInput ("Dataset") as IDataTable;
 			fs = dataTable.FeatureStatistics;
-			// The built table is discarded, so this machine only prints to the console.
-			Transform (dataTable);
+			// The built table is kept for the "DataSet" output.
+			filledDataTable = (IDataTable) Transform (dataTable);
 		}
 
 		public IDataSet Transform (IDataSet dataSet)
@@ -70,9 +78,9 @@ namespace Brivodex
 				for (i = 0; i < dataTable.InstanceCount; i++){
 					if (missings[i,j])
 					{
-						// Missing flags stay set here, so the built table still reports these
-						// cells as missing although they now hold the mean.
 						values[i,j] = (float)M[j];		
+						// Clearing the flag marks the cell as present in the built table.
+						missings[i,j] = false;
 					}
 				}
 			}
