@@ -365,7 +365,7 @@ namespace Brivodex
 					string cell = lines[i + 2][j];
 					float code = cell == "?" ? 0 : columns[j].Ordered ? float.Parse(cell, CultureInfo.InvariantCulture)
 						: Array.IndexOf(columns[j].Values, cell);
-					if (code < 0)
+					if (code < 0 && !columns[j].Ordered)
 						throw new FormatException(path + ": " + cell + " is no value of " + columns[j].Name);
 					if (j < p) {
 						values[i, j] = code;
