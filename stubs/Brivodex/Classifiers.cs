@@ -33,11 +33,15 @@ namespace Brivodex
 	public class kNN : HostMachine, IClassifier
 	{
 		DataTableWithTargets train;
+		float[][] rows;
+		bool[][] missings;
 		int k;
 
 		public override void Run(ref bool shouldTerminate)
 		{
 			train = Input<DataTableWithTargets>("Dataset");
+			rows = Enumerable.Range(0, train.InstanceCount).Select(train.Row).ToArray();
+			missings = Enumerable.Range(0, train.InstanceCount).Select(train.MissingRow).ToArray();
 			k = Config<kNNConfig>().K;
 		}
 
@@ -58,7 +62,7 @@ namespace Brivodex
 		{
 			int[] votes = new int[train.Classes.FeatureInfo.NrValues];
 			IEnumerable<int> nearest = Enumerable.Range(0, train.InstanceCount)
-				.OrderBy(i => Distance(train.Features, vector, missing, train.Row(i), train.MissingRow(i))).Take(k);
+				.OrderBy(i => Distance(train.Features, vector, missing, rows[i], missings[i])).Take(k);
 			foreach (int i in nearest)
 				votes[train.Class(i)]++;
 			return Array.IndexOf(votes, votes.Max());
