@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Brivodex;
@@ -15,7 +17,36 @@ namespace Tests
 				Capsule capsule = d.Run("MDDataAugmentation", "breast-cancer-test70.dat", out loaded);
 				bool[,] missing;
 				float[,] after = DataDir.Cells((IDataTable)capsule.Machine.GetOutput("Dataset"), out missing);
-				Assert.All(after.Cast<float>(), v => Assert.True(float.IsFinite(v)));
+				Assert.All(after.Cast<float>(), v => Assert.True(float.IsFinite(v) && Math.Abs(v) < 50, v.ToString()));
+			}
+		}
+
+		/// <summary>
+		/// Sepal width is twice the sepal length and petal width the sum of the lengths, each up to
+		/// 0.05 off; one cell a row is blanked in the first 15 rows (columns 0, 1 and 3 in turn).
+		/// Every gap must be filled close to the value it hid, which the other columns tell.
+		/// </summary>
+		[Theory]
+		[InlineData("MDExpectationMaximization", 0.2)]
+		[InlineData("MDDataAugmentation", 1.0)]
+		public void FillersFollowTheRelationBetweenFeatures(string machine, double bound)
+		{
+			using (DataDir d = new DataDir()) {
+				Random r = new Random(7);
+				double[][] rows = Enumerable.Range(0, 30).Select(i => {
+					double sl = 1 + 8 * r.NextDouble(), pl = 1 + 5 * r.NextDouble();
+					return new[] { sl, 2 * sl + 0.1 * r.NextDouble() - 0.05, pl, sl + pl + 0.1 * r.NextDouble() - 0.05 };
+				}).ToArray();
+				File.WriteAllLines("related.dat", new[] { "sepal-length sepal-width petal-length petal-width class", "o o o o a" }
+					.Concat(rows.Select((v, i) => string.Join(" ", v.Select((x, j) => i < 15 && j == new[] { 0, 1, 3 }[i % 3] ? "?"
+						: x.ToString("F3", CultureInfo.InvariantCulture))) + " a")));
+				IDataTable loaded;
+				bool[,] missing;
+				float[,] after = DataDir.Cells((IDataTable)d.Run(machine, "related.dat", out loaded).Machine.GetOutput("Dataset"), out missing);
+				for (int i = 0; i < 15; i++) {
+					int j = new[] { 0, 1, 3 }[i % 3];
+					Assert.True(Math.Abs(after[i, j] - rows[i][j]) < bound, machine + " row " + i + ": " + after[i, j] + " for " + rows[i][j]);
+				}
 			}
 		}
 

@@ -160,8 +160,8 @@ namespace Brivodex
 		}
 		/// <summary>
 		/// Per-pattern sufficient statistics over the raw values. [0,0] is the row count, [0,k]
-		/// holds sums and [j,k] holds cross-products. Only the upper triangle is filled, and
-		/// entries with k&lt;j stay 0. Example: two rows with feature 0 = 1 and 3 give [0,1]=4 and
+		/// holds sums and [j,k] holds cross-products; entries with k&lt;j mirror those above the
+		/// diagonal. Example: two rows with feature 0 = 1 and 3 give [0,1]=4 and
 		/// [1,1]=10.
 		/// </summary>
 		public void createTMatrix(){
@@ -179,7 +179,7 @@ namespace Brivodex
 									TMatrix[i,j,k]+=(values[uniqPatternCounter[i][m], k-1]*values[uniqPatternCounter[i][m], k-1]);
 								}
 						}else if(k<j){
-							TMatrix[i,j,k]=0;
+							TMatrix[i,j,k]=TMatrix[i,k,j];
 						}else if(j==0){
 							for(int m=0; m<uniqPatternCounter[i].Count; m++){
 								TMatrix[i,j,k]+=values[uniqPatternCounter[i][m], k-1];
@@ -412,9 +412,9 @@ namespace Brivodex
 								values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=ttempMatrix[OMatrix[sample][m]+1,MMatrix[sample][k]+1]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]];
 							}
 
-							// Noise term in [0,1) from NextDouble, combined through the factor
-							// from CHOL.
-							yi[MMatrix[sample][k]+1]=(float)R.NextDouble();
+							// Standard normal noise term (Box-Muller from two NextDouble draws),
+							// combined through the factor from CHOL.
+							yi[MMatrix[sample][k]+1]=(float)(Math.Sqrt(-2*Math.Log(1-R.NextDouble()))*Math.Cos(2*Math.PI*R.NextDouble()));
 							for(int m=0; m<MMatrix[sample].Count; m++){
 								if(MMatrix[sample][m]<=MMatrix[sample][k]){
 									values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=ttempMatrix2[MMatrix[sample][m]+1,MMatrix[sample][k]+1]*yi[MMatrix[sample][m]+1];
@@ -424,12 +424,17 @@ namespace Brivodex
 							// Adds the filled values into the running statistics, which start from
 							// Tobs each round.
 							ttempMatrix3[0,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]);
+							ttempMatrix3[MMatrix[sample][k]+1,0]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]);
 							for(int m=0; m<OMatrix[sample].Count; m++){
 								ttempMatrix3[OMatrix[sample][m]+1,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]]);
+								ttempMatrix3[MMatrix[sample][k]+1,OMatrix[sample][m]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]]);
 							}
 							for(int m=0; m<MMatrix[sample].Count; m++){
 								if(MMatrix[sample][m]<=MMatrix[sample][k]){
 									ttempMatrix3[MMatrix[sample][m]+1,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],MMatrix[sample][m]]);
+								}
+								if(MMatrix[sample][m]<MMatrix[sample][k]){
+									ttempMatrix3[MMatrix[sample][k]+1,MMatrix[sample][m]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],MMatrix[sample][m]]);
 								}
 							}
 						}

@@ -169,7 +169,7 @@ namespace Brivodex
 
     /// <summary>
     /// Per pattern, sums over its rows: [0,0] is the row count, [0,k] the sum of feature k-1, [j,k]
-    /// the sum of products; entries below the diagonal are left 0.
+    /// the sum of products; entries below the diagonal mirror those above.
     /// </summary>
     public void createTMatrix()
     {
@@ -198,7 +198,7 @@ namespace Brivodex
             }
             else if(k < j)
             {
-              TMatrix[i, j, k] = 0;
+              TMatrix[i, j, k] = TMatrix[i, k, j];
             }
             else
             {
@@ -447,20 +447,18 @@ namespace Brivodex
               // Adds the expected sufficient statistics for the missing parts of this row to
               // Wprime.
               Wprime[0, MMatrix[k][j] + 1] += W0Vs[MMatrix[k][j] + 1];
+              Wprime[MMatrix[k][j] + 1, 0] += W0Vs[MMatrix[k][j] + 1];
 
               for (int c = 0; c < OMatrix[k].Count; c++)
               {
                 Wprime[OMatrix[k][c] + 1, MMatrix[k][j] + 1] += W0Vs[MMatrix[k][j] + 1] * values[uniqPatternCounter[k][i], OMatrix[k][c]];
+                Wprime[MMatrix[k][j] + 1, OMatrix[k][c] + 1] += W0Vs[MMatrix[k][j] + 1] * values[uniqPatternCounter[k][i], OMatrix[k][c]];
               }
 
               for (int c = 0; c < MMatrix[k].Count; c++)
               {
-                // Fills only the m >= j half of the missing block, matching the upper-triangular
-                // layout of T.
-                if(MMatrix[k][c] >= MMatrix[k][j])
-                {
-                  Wprime[MMatrix[k][c] + 1, MMatrix[k][j] + 1] +=  (W[MMatrix[k][c] + 1, MMatrix[k][j] + 1] + (W0Vs[MMatrix[k][c] + 1] * W0Vs[MMatrix[k][j] + 1]));
-                }
+                // Every pair of the missing block, so Wprime stays symmetric like T.
+                Wprime[MMatrix[k][c] + 1, MMatrix[k][j] + 1] +=  (W[MMatrix[k][c] + 1, MMatrix[k][j] + 1] + (W0Vs[MMatrix[k][c] + 1] * W0Vs[MMatrix[k][j] + 1]));
               }
             }
 
