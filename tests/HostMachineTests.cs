@@ -116,6 +116,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MachineTestFeatSelKeepsEveryFeatureOfAShorterRanking()
+		{
+			using (DataDir d = new DataDir()) {
+				File.WriteAllLines("mushroom.dat", File.ReadAllLines("mushroom.dat").Select(l => string.Join(" ", l.Split(' ').TakeLast(6))));
+				TutorialExpl.MachineTestFeatSel(d.Project);
+				Assert.All(Rows("ccSelData.txt"), r => Assert.Equal(6, r.Length));
+			}
+		}
+
+		[Fact]
 		public void DiscretizerTestSavesOnlyBinCodes()
 		{
 			using (DataDir d = new DataDir()) {

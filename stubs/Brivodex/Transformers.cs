@@ -239,8 +239,8 @@ namespace Brivodex
 	}
 
 	/// <summary>
-	/// Keeps the first SelectionSize features of the ranking, in ranking order; as the "Feature
-	/// Selector" it does the same to another table.
+	/// Keeps the first SelectionSize features of the ranking (all of them when it is shorter), in
+	/// ranking order; as the "Feature Selector" it does the same to another table.
 	/// </summary>
 	[Machine("Feature selector", typeof(FeatureSelectorConfig))]
 	public class FeatureSelector : HostMachine, IDataSetTransformer
@@ -252,7 +252,7 @@ namespace Brivodex
 		public override void Run(ref bool shouldTerminate)
 		{
 			IFeatureRanking ranking = Input<IFeatureRanking>("Feature Ranking");
-			ids = Enumerable.Range(0, ranking.SelectionSize).Select(ranking.FeatureId).ToArray();
+			ids = Enumerable.Range(0, Math.Min(ranking.SelectionSize, ranking.RankingSize)).Select(ranking.FeatureId).ToArray();
 			DataTable = (IDataTable)Transform(Input<IDataSet>("Dataset"));
 		}
 
