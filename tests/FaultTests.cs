@@ -33,18 +33,19 @@ namespace Tests
 		{
 			using (DataDir d = new DataDir()) {
 				Random r = new Random(7);
+				int[] blanked = { 0, 1, 3 };
 				double[][] rows = Enumerable.Range(0, 30).Select(i => {
 					double sl = 1 + 8 * r.NextDouble(), pl = 1 + 5 * r.NextDouble();
 					return new[] { sl, 2 * sl + 0.1 * r.NextDouble() - 0.05, pl, sl + pl + 0.1 * r.NextDouble() - 0.05 };
 				}).ToArray();
 				File.WriteAllLines("related.dat", new[] { "sepal-length sepal-width petal-length petal-width class", "o o o o a" }
-					.Concat(rows.Select((v, i) => string.Join(" ", v.Select((x, j) => i < 15 && j == new[] { 0, 1, 3 }[i % 3] ? "?"
+					.Concat(rows.Select((v, i) => string.Join(" ", v.Select((x, j) => i < 15 && j == blanked[i % 3] ? "?"
 						: x.ToString("F3", CultureInfo.InvariantCulture))) + " a")));
 				IDataTable loaded;
 				bool[,] missing;
 				float[,] after = DataDir.Cells((IDataTable)d.Run(machine, "related.dat", out loaded).Machine.GetOutput("Dataset"), out missing);
 				for (int i = 0; i < 15; i++) {
-					int j = new[] { 0, 1, 3 }[i % 3];
+					int j = blanked[i % 3];
 					Assert.True(Math.Abs(after[i, j] - rows[i][j]) < bound, machine + " row " + i + ": " + after[i, j] + " for " + rows[i][j]);
 				}
 			}
