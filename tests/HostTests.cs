@@ -152,5 +152,35 @@ namespace Tests
 				Assert.InRange(Field(record, "p-value"), 0, 1);
 			}
 		}
+
+		[Fact]
+		public void SingleMcNemarPairsKNNWithNaiveBayes()
+		{
+			using (DataDir d = new DataDir()) {
+				TutorialExpl.McNemar_Of_single_KNN_and_NB(d.Project);
+				IDataTable training;
+				Capsule nb = d.Run("Naive Bayesian Classifier", "thyroid-trs.dat", out training);
+				ConfigBase data = d.Project.GetConfiguration("GM data loader");
+				((DataLoaderConfig)data.Configuration).InputFileName = "thyroid-tes.dat";
+				ConfigBase ct = d.Project.GetConfiguration("Classification test");
+				ct.Inputs.BindCapsule("Dataset", d.Project.Create(data), "Dataset");
+				ct.Inputs.BindCapsule("Classifier", nb, "Classifier");
+				ct.DeclareCommentator(new Brivodex.Query.CorrectnessCommentator());
+				Capsule run = d.Project.Create(ct);
+				d.Project.WaitAll();
+				Assert.Contains("s1:\n" + run.Machine.ResultsRepository.GetAsSeries("Correctness").ToStringAllSeries() + "\n", d.Output);
+			}
+		}
+
+		[Fact]
+		public void ResultsExplorerGroupsAccuraciesByRepetitionAndByFold()
+		{
+			using (DataDir d = new DataDir()) {
+				TutorialExpl.MachineTest_CVwithResultsExplorer(d.Project);
+				Assert.Contains("Accuracies in subsequent CVs Repetition = 0:", d.Output);
+				Assert.Contains("Accuracies in subsequent folds of all CVs Fold = 0:", d.Output);
+				Assert.Contains("\nFold = 9:", d.Output);
+			}
+		}
 	}
 }

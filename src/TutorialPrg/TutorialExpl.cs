@@ -1061,7 +1061,7 @@ namespace TutorialPrg
             Brivodex.Query.Series statsRep = byRepsCs.MAP(new Brivodex.Query.BasicStatistics());
             Console.WriteLine("Accuracies in subsequent CVs {0}", statsRep.ToStringAllSeries());
 
-            byRepsCs = cvqs.Group("Repetition");
+            byRepsCs = cvqs.Group("Fold");
             statsRep = byRepsCs.MAP(new Brivodex.Query.BasicStatistics());
             
             Console.WriteLine("Accuracies in subsequent folds of all CVs {0}", statsRep.ToStringAllSeries());
@@ -1233,10 +1233,8 @@ namespace TutorialPrg
 			Brivodex.Capsule nnc0 = project.Create(nnc);
 
 
-			// Train kNN with k = 23...
-			Brivodex.ConfigBase nnc1 = project.GetConfiguration("kNN");
-			Brivodex.kNNConfig nncs = (nnc1.Configuration as Brivodex.kNNConfig);
-			nncs.K = 23;
+			// Train Naive Bayes...
+			Brivodex.ConfigBase nnc1 = project.GetConfiguration("Naive Bayesian Classifier");
 			nnc1.Inputs.BindCapsule("Dataset", data1Capsule, "Dataset");
 			Brivodex.Capsule nnc1Capsule = project.Create(nnc1);
 
