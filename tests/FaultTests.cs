@@ -52,13 +52,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Neighbours valued 2 and 4 at squared distances 1 and 4 weigh 1 and 0.25.
+		/// Neighbours valued 2 and 4 at squared distances 1 and 4 weigh 1 and 0.25; a neighbour at
+		/// distance 0 takes all the weight.
 		/// </summary>
-		[Fact]
-		public void WeightedkNNFillsTheWeightedMeanOfTheNeighbours()
+		[Theory]
+		[InlineData("1 2 x", 2.4f)]
+		[InlineData("0 2 x", 2f)]
+		public void WeightedkNNFillsTheWeightedMeanOfTheNeighbours(string nearest, float filled)
 		{
 			using (DataDir d = new DataDir()) {
-				File.WriteAllLines("three.dat", new[] { "a b class", "o o x", "0 ? x", "1 2 x", "2 4 x" });
+				File.WriteAllLines("three.dat", new[] { "a b class", "o o x", "0 ? x", nearest, "2 4 x" });
 				IDataTable loaded;
 				Capsule capsule = d.Run("MDkNN", "three.dat", out loaded, c => {
 					((MDkNNConfig)c.Configuration).count = 2;
@@ -66,8 +69,39 @@ namespace Tests
 				});
 				bool[,] missing;
 				float[,] after = DataDir.Cells((IDataTable)capsule.Machine.GetOutput("Dataset"), out missing);
-				Assert.Equal(2.4f, after[0, 1], 5);
+				Assert.Equal(filled, after[0, 1], 5);
 			}
+		}
+
+		/// <summary>
+		/// Row 0 is nearest to row 3, which lacks c too, then to row 1 once its missing b is left out
+		/// of the distance (4), then to row 2 (9). With count 8 all rows that hold c are used.
+		/// </summary>
+		[Theory]
+		[InlineData(1, 1f)]
+		[InlineData(8, 1.5f)]
+		public void kNNTakesOnlyNeighboursThatHoldTheFeature(int count, float filled)
+		{
+			using (DataDir d = new DataDir()) {
+				File.WriteAllLines("four.dat", new[] { "a b c class", "o o o x", "0 5 ? x", "2 ? 1 x", "3 5 2 x", "1 5 ? x" });
+				IDataTable loaded;
+				Capsule capsule = d.Run("MDkNN", "four.dat", out loaded, c => ((MDkNNConfig)c.Configuration).count = count);
+				bool[,] missing;
+				float[,] after = DataDir.Cells((IDataTable)capsule.Machine.GetOutput("Dataset"), out missing);
+				Assert.Equal(filled, after[0, 2], 5);
+			}
+		}
+
+		[Fact]
+		public void ConfigurationClonesKeepTheirSettings()
+		{
+			MDkNNConfig knn = new MDkNNConfig { count = 3, distanceWeight = true };
+			MDMissingGenConfig gen = new MDMissingGenConfig { LossRate = 30 };
+			MDNaiveMethodConfig naive = new MDNaiveMethodConfig { AnalyzeStyle = AnalyzeStyle.acrossFeatures };
+			Assert.Equal(3, ((MDkNNConfig)knn.Clone()).count);
+			Assert.True(((MDkNNConfig)knn.Clone()).distanceWeight);
+			Assert.Equal(30, ((MDMissingGenConfig)gen.Clone()).LossRate);
+			Assert.Equal(AnalyzeStyle.acrossFeatures, ((MDNaiveMethodConfig)naive.Clone()).AnalyzeStyle);
 		}
 	}
 }

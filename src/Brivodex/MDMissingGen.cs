@@ -35,11 +35,12 @@ namespace Brivodex
     }
 
     /// <summary>
-    /// Clone does not copy LossRate, so a clone always starts at 10.
+    /// The clone carries the current LossRate.
     /// </summary>
     public object Clone()
     {
       MDMissingGenConfig C = new MDMissingGenConfig();
+      C.mLossRate = mLossRate;
       return C;
     }
   }

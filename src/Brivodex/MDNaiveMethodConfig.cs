@@ -23,12 +23,12 @@ public class MDNaiveMethodConfig : IConfiguration, System.ICloneable
 		}
 
 		/// <summary>
-		/// The clone is a fresh instance, so it takes the default AnalyzeStyle rather than the
-		/// current one.
+		/// The clone carries the current AnalyzeStyle.
 		/// </summary>
 		public object Clone ()
 		{
 			MDNaiveMethodConfig t = new MDNaiveMethodConfig ();
+			t.analyzeStyle = analyzeStyle;
 			return t;
 		}
 		#region Private fields

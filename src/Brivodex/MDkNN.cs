@@ -33,12 +33,13 @@ namespace Brivodex
 		}
 
 		/// <summary>
-		/// The clone gets default settings, not the current count or weighting.
+		/// The clone carries the current count and weighting.
 		/// </summary>
 		public object Clone ()
 		{
 			MDkNNConfig t = new MDkNNConfig ();
-			
+			t.mDistanceWeight = mDistanceWeight;
+			t.mCount = mCount;
 			return t;
 		}
 		#region Private fields
@@ -69,6 +70,7 @@ namespace Brivodex
 			}
 		}
 		float[,] values;
+		bool[,] missings;
 
 		IDataTable dataTable;
 		IDataTable filledDataTable;
@@ -92,21 +94,23 @@ namespace Brivodex
 		}
 	
 		/// <summary>
-		/// Builds neighbours for record jj, skipping feature ii from the squared Euclidean distance
-		/// and leaving jj itself out, sorted nearest first.
+		/// Builds neighbours for record jj among the other records that hold feature ii, sorted
+		/// nearest first. The squared Euclidean distance leaves out feature ii and every feature
+		/// missing in either record.
 		/// </summary>
 		public void fillDistanceTableFor (int jj, int ii)
 		{
 			distList.Clear ();
 			for (int i = 0; i < dataTable.InstanceCount; i++) {
 				float distance = 0.0F;
-				if (i != jj) {
+				if (i != jj && !missings [i, ii]) {
 					for (int j = 0; j < dataTable.FeaturesInfo.Count; j++) {
-						if (j != ii)
+						if (j != ii && !missings [i, j] && !missings [jj, j])
 							distance += (values [i, j] - values [jj, j]) * (values [i, j] - values [jj, j]);
 					}
-					// With weighting on, a zero distance gives an infinite weight.
-					distList.Add (new entryDistance (i, distance, distanceWeight ? 1.0F / distance : 1.0F));
+					// With weighting on, a zero distance counts as 1e-30, so an identical record
+					// outweighs the rest and the weight stays finite.
+					distList.Add (new entryDistance (i, distance, distanceWeight ? 1.0F / Math.Max (distance, 1e-30F) : 1.0F));
 				}
 			}
 			distList.Sort (delegate(entryDistance e1, entryDistance e2) {
@@ -122,7 +126,7 @@ namespace Brivodex
 			IDataTableBuilder builder = (IDataTableBuilder) dataTable.GetBuilder ();
 			builder.CloneFrom (dataTable);
 			values= builder.Values;
-			bool[,] missings = builder.Missing;
+			missings = builder.Missing;
 			
 			for (int i = 0; i < dataTable.InstanceCount; i++){
 				for (int j = 0; j < dataTable.FeaturesInfo.Count; j++){
@@ -132,8 +136,8 @@ namespace Brivodex
 						float v = 0.0F;
 						float weights = 0.0F;
 						Console.WriteLine("The following "+instanceCount+"instances are closed");
-						// There must be at least count other records, or indexing distList fails.
-						for (int ii =0;ii<instanceCount; ii++){
+						// Where fewer than count other records hold the feature, all of them are used.
+						for (int ii =0;ii<instanceCount && ii<distList.Count; ii++){
 							Console.WriteLine("distList["+ii+"] = "+distList[ii].mEntry);
 							// Cells filled earlier in this pass already hold estimates and may
 							// serve as neighbour values.
