@@ -77,12 +77,12 @@ namespace Brivodex
 							}
 						}
 						// A record with every feature missing has count zero, so its mean becomes
-						// NaN and that NaN is written into all its cells.
+						// NaN; its cells are left missing below.
 						M[i] /= count;
 					}
 					for (int j = 0; j < dataTable.FeaturesInfo.Count; j++) {
 						for (int i = 0; i < dataTable.InstanceCount; i++) {
-							if (missings [i, j]) {
+							if (missings [i, j] && !double.IsNaN (M [i])) {
 								// Each gap takes the mean of the known values in its own record;
 								// for known values 2 and 4 a gap gets 3.
 								values [i, j] = (float)M [i];
