@@ -22,8 +22,9 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Sepal width is twice the sepal length and petal width the sum of the lengths, each up to
-		/// 0.05 off; one cell a row is blanked in the first 15 rows (columns 0, 1 and 3 in turn).
+		/// Sepal width is 20 less twice the sepal length and petal width the sum of the lengths,
+		/// each up to 0.05 off; one cell a row is blanked in the first 15 rows (columns 0, 1 and 3
+		/// in turn).
 		/// Every gap must be filled close to the value it hid, which the other columns tell.
 		/// </summary>
 		[Theory]
@@ -36,7 +37,7 @@ namespace Tests
 				int[] blanked = { 0, 1, 3 };
 				double[][] rows = Enumerable.Range(0, 30).Select(i => {
 					double sl = 1 + 8 * r.NextDouble(), pl = 1 + 5 * r.NextDouble();
-					return new[] { sl, 2 * sl + 0.1 * r.NextDouble() - 0.05, pl, sl + pl + 0.1 * r.NextDouble() - 0.05 };
+					return new[] { sl, 20 - 2 * sl + 0.1 * r.NextDouble() - 0.05, pl, sl + pl + 0.1 * r.NextDouble() - 0.05 };
 				}).ToArray();
 				File.WriteAllLines("related.dat", new[] { "sepal-length sepal-width petal-length petal-width class", "o o o o a" }
 					.Concat(rows.Select((v, i) => string.Join(" ", v.Select((x, j) => i < 15 && j == blanked[i % 3] ? "?"

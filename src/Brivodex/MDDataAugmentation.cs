@@ -440,10 +440,12 @@ namespace Brivodex
 						}
 					}
 				}
-				// Divides the sums by the row count and then sweeps indices 1..p in turn. An
-				// InstanceCount of zero gives a float division by zero.
-				ttempMatrix=SWP(1, ttempMatrix3, 1/(float)dataTable.InstanceCount);
-				for(int k=2; k<dataTable.FeaturesInfo.Count+1; k++){
+				// Divides the sums by the row count and sweeps index 0, which turns them into means
+				// and covariances, then sweeps indices 1..p in turn; the next round's sign checks
+				// bring each feature back to its pattern's state. An InstanceCount of zero gives a
+				// float division by zero.
+				ttempMatrix=SWP(0, ttempMatrix3, 1/(float)dataTable.InstanceCount);
+				for(int k=1; k<dataTable.FeaturesInfo.Count+1; k++){
 					//only done to eradicate non-invertable matrixes. 
 					ttempMatrix=SWP(k, ttempMatrix, 1);
 				}
