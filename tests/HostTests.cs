@@ -158,16 +158,12 @@ namespace Tests
 		{
 			using (DataDir d = new DataDir()) {
 				TutorialExpl.McNemar_Of_single_KNN_and_NB(d.Project);
-				IDataTable training;
+				IDataTable training, test;
 				Capsule nb = d.Run("Naive Bayesian Classifier", "thyroid-trs.dat", out training);
-				ConfigBase data = d.Project.GetConfiguration("GM data loader");
-				((DataLoaderConfig)data.Configuration).InputFileName = "thyroid-tes.dat";
-				ConfigBase ct = d.Project.GetConfiguration("Classification test");
-				ct.Inputs.BindCapsule("Dataset", d.Project.Create(data), "Dataset");
-				ct.Inputs.BindCapsule("Classifier", nb, "Classifier");
-				ct.DeclareCommentator(new Brivodex.Query.CorrectnessCommentator());
-				Capsule run = d.Project.Create(ct);
-				d.Project.WaitAll();
+				Capsule run = d.Run("Classification test", "thyroid-tes.dat", out test, ct => {
+					ct.Inputs.BindCapsule("Classifier", nb, "Classifier");
+					ct.DeclareCommentator(new Brivodex.Query.CorrectnessCommentator());
+				});
 				Assert.Contains("s1:\n" + run.Machine.ResultsRepository.GetAsSeries("Correctness").ToStringAllSeries() + "\n", d.Output);
 			}
 		}
