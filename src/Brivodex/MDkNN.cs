@@ -53,7 +53,7 @@ namespace Brivodex
 	{
 		IMachineBase modelBase;
 		FeatureStat[] fs;
-		int instanceCount;
+		int neighbourCount;
 		bool distanceWeight;
 		
 		List<entryDistance> distList = new List<entryDistance> ();
@@ -122,7 +122,7 @@ namespace Brivodex
 		{
 			dataTable = dataSet as IDataTable ;
 			distanceWeight = ((MDkNNConfig)modelBase.ConfBase.Configuration).distanceWeight;
-			instanceCount = ((MDkNNConfig)modelBase.ConfBase.Configuration).count;
+			neighbourCount = ((MDkNNConfig)modelBase.ConfBase.Configuration).count;
 			IDataTableBuilder builder = (IDataTableBuilder) dataTable.GetBuilder ();
 			builder.CloneFrom (dataTable);
 			values= builder.Values;
@@ -135,9 +135,9 @@ namespace Brivodex
 						fillDistanceTableFor (i, j);		
 						float v = 0.0F;
 						float weights = 0.0F;
-						Console.WriteLine("The following "+instanceCount+"instances are closed");
+						Console.WriteLine("The following "+neighbourCount+"instances are closed");
 						// Where fewer than count other records hold the feature, all of them are used.
-						for (int ii =0;ii<instanceCount && ii<distList.Count; ii++){
+						for (int ii =0;ii<neighbourCount && ii<distList.Count; ii++){
 							Console.WriteLine("distList["+ii+"] = "+distList[ii].mEntry);
 							// Cells filled earlier in this pass already hold estimates and may
 							// serve as neighbour values.
