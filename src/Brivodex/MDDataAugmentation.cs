@@ -354,7 +354,7 @@ namespace Brivodex
 		{
 			dataTable = dataSet as IDataTable;
 			IDataTableBuilder dataBuilder = dataTable.GetBuilder() as IDataTableBuilder;
-			(dataBuilder as IDataBuilder).CloneFrom (dataTable);
+			dataBuilder.CloneFrom (dataTable);
 			// values and missing are the builder's arrays, so the writes in Transform land in the
 			// table returned by Build.
 			values = dataBuilder.Values;

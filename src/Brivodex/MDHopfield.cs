@@ -63,7 +63,6 @@ namespace Brivodex
       tableBuilder.CloneFrom(dataTable);
 
       values = tableBuilder.Values;
-      bool[,] mask = tableBuilder.Missing; //rows are instances and columns are Features and bool shows that the value is missing or not
 
       for (int i = 0; i < dataTable.InstanceCount; i++)
       {

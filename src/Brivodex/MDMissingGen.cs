@@ -126,7 +126,7 @@ namespace Brivodex
         // 30, three different cells are blanked.
         indexList.RemoveAt (selectedIndex);
 
-        int r = (int)(realIndex / dataTable.FeaturesInfo.Count);
+        int r = realIndex / dataTable.FeaturesInfo.Count;
         int c = realIndex % dataTable.FeaturesInfo.Count;
         // Overwrites the value as well as setting the flag, so the real value cannot be read back.
         values[r, c] = 10000000;

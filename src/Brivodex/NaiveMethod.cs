@@ -42,7 +42,6 @@ namespace Brivodex
 				// The builder starts as a copy, and filling happens in its arrays, leaving the
 				// input table unchanged.
 				builder.CloneFrom (dataTable);
-				IFeaturesInfo fi = dataTable.FeaturesInfo;
 			
 				double[] M;
 				int count;
