@@ -371,19 +371,19 @@ namespace Brivodex
 			// Unseeded, so the filled values differ from run to run.
 			Random R=new Random();
 
-			float[,] ttempMatrix=new float[dataTable.FeaturesInfo.Count+1, dataTable.FeaturesInfo.Count+1];
-			float[,] ttempMatrix2=new float[dataTable.FeaturesInfo.Count+1, dataTable.FeaturesInfo.Count+1];
-			float[,] ttempMatrix3=new float[dataTable.FeaturesInfo.Count+1, dataTable.FeaturesInfo.Count+1];
+			float[,] sweptMatrix=new float[dataTable.FeaturesInfo.Count+1, dataTable.FeaturesInfo.Count+1];
+			float[,] UMatrix=new float[dataTable.FeaturesInfo.Count+1, dataTable.FeaturesInfo.Count+1];
+			float[,] sumsMatrix=new float[dataTable.FeaturesInfo.Count+1, dataTable.FeaturesInfo.Count+1];
 			float[] yi=new float[dataTable.FeaturesInfo.Count+1];
 
-			ttempMatrix=TethaMatrix;
+			sweptMatrix=TethaMatrix;
 
 			// Fixed 20 rounds, with no convergence test.
 			for(int iter=0; iter<20; iter++){
 				//E-Step
 				for(int i=0; i<dataTable.FeaturesInfo.Count+1; i++){
 					for(int j=0; j<dataTable.FeaturesInfo.Count+1; j++){
-						ttempMatrix3[i,j]=TobsMatrix[i,j];
+						sumsMatrix[i,j]=TobsMatrix[i,j];
 					}
 				}
 
@@ -394,22 +394,22 @@ namespace Brivodex
 					for(int k=1; k<dataTable.FeaturesInfo.Count+1; k++){
 						// The sign of the diagonal records whether an index is already swept,
 						// which keeps a repeated sweep from undoing itself.
-						if(Smatrix[sample, k-1] && ttempMatrix[k,k]>0){
-							ttempMatrix=SWP(k, ttempMatrix, 1);
+						if(Smatrix[sample, k-1] && sweptMatrix[k,k]>0){
+							sweptMatrix=SWP(k, sweptMatrix, 1);
 						}
-						if(!Smatrix[sample, k-1] && ttempMatrix[k,k]<0){
-							ttempMatrix=RSW(k, ttempMatrix, 1);
+						if(!Smatrix[sample, k-1] && sweptMatrix[k,k]<0){
+							sweptMatrix=RSW(k, sweptMatrix, 1);
 						}
 					}
 
-					ttempMatrix2=CHOL(sample, ttempMatrix, 1);
+					UMatrix=CHOL(sample, sweptMatrix, 1);
 
 					for(int j=0; j<uniqPatternCounter[sample].Count; j++){
 						for(int k=0; k<MMatrix[sample].Count; k++){
-							values[uniqPatternCounter[sample][j],MMatrix[sample][k]]=ttempMatrix[0,MMatrix[sample][k]+1];
+							values[uniqPatternCounter[sample][j],MMatrix[sample][k]]=sweptMatrix[0,MMatrix[sample][k]+1];
 							missing[uniqPatternCounter[sample][j],MMatrix[sample][k]]=false;
 							for(int m=0; m<OMatrix[sample].Count; m++){
-								values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=ttempMatrix[OMatrix[sample][m]+1,MMatrix[sample][k]+1]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]];
+								values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=sweptMatrix[OMatrix[sample][m]+1,MMatrix[sample][k]+1]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]];
 							}
 
 							// Standard normal noise term (Box-Muller from two NextDouble draws),
@@ -417,24 +417,24 @@ namespace Brivodex
 							yi[MMatrix[sample][k]+1]=(float)(Math.Sqrt(-2*Math.Log(1-R.NextDouble()))*Math.Cos(2*Math.PI*R.NextDouble()));
 							for(int m=0; m<MMatrix[sample].Count; m++){
 								if(MMatrix[sample][m]<=MMatrix[sample][k]){
-									values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=ttempMatrix2[MMatrix[sample][m]+1,MMatrix[sample][k]+1]*yi[MMatrix[sample][m]+1];
+									values[uniqPatternCounter[sample][j],MMatrix[sample][k]]+=UMatrix[MMatrix[sample][m]+1,MMatrix[sample][k]+1]*yi[MMatrix[sample][m]+1];
 								}
 							}
 
 							// Adds the filled values into the running statistics, which start from
 							// Tobs each round.
-							ttempMatrix3[0,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]);
-							ttempMatrix3[MMatrix[sample][k]+1,0]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]);
+							sumsMatrix[0,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]);
+							sumsMatrix[MMatrix[sample][k]+1,0]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]);
 							for(int m=0; m<OMatrix[sample].Count; m++){
-								ttempMatrix3[OMatrix[sample][m]+1,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]]);
-								ttempMatrix3[MMatrix[sample][k]+1,OMatrix[sample][m]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]]);
+								sumsMatrix[OMatrix[sample][m]+1,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]]);
+								sumsMatrix[MMatrix[sample][k]+1,OMatrix[sample][m]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],OMatrix[sample][m]]);
 							}
 							for(int m=0; m<MMatrix[sample].Count; m++){
 								if(MMatrix[sample][m]<=MMatrix[sample][k]){
-									ttempMatrix3[MMatrix[sample][m]+1,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],MMatrix[sample][m]]);
+									sumsMatrix[MMatrix[sample][m]+1,MMatrix[sample][k]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],MMatrix[sample][m]]);
 								}
 								if(MMatrix[sample][m]<MMatrix[sample][k]){
-									ttempMatrix3[MMatrix[sample][k]+1,MMatrix[sample][m]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],MMatrix[sample][m]]);
+									sumsMatrix[MMatrix[sample][k]+1,MMatrix[sample][m]+1]+=(values[uniqPatternCounter[sample][j],MMatrix[sample][k]]*values[uniqPatternCounter[sample][j],MMatrix[sample][m]]);
 								}
 							}
 						}
@@ -444,10 +444,10 @@ namespace Brivodex
 				// and covariances, then sweeps indices 1..p in turn; the next round's sign checks
 				// bring each feature back to its pattern's state. An InstanceCount of zero gives a
 				// float division by zero.
-				ttempMatrix=SWP(0, ttempMatrix3, 1/(float)dataTable.InstanceCount);
+				sweptMatrix=SWP(0, sumsMatrix, 1/(float)dataTable.InstanceCount);
 				for(int k=1; k<dataTable.FeaturesInfo.Count+1; k++){
 					//only done to eradicate non-invertable matrixes. 
-					ttempMatrix=SWP(k, ttempMatrix, 1);
+					sweptMatrix=SWP(k, sweptMatrix, 1);
 				}
 			}
 			return dataBuilder.Build ();

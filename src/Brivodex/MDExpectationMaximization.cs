@@ -228,8 +228,8 @@ namespace Brivodex
     /// </summary>
     public void generateTobsMatrix()
     {
-      float[,,] intermediateMatrix = new float[numberOfUniqPatterns, dataTable.FeaturesInfo.Count + 1, dataTable.FeaturesInfo.Count + 1];
-      float[,,] TMatrixHat = new float[numberOfUniqPatterns, dataTable.FeaturesInfo.Count + 1, dataTable.FeaturesInfo.Count + 1];
+      float[,,] Tobs = new float[numberOfUniqPatterns, dataTable.FeaturesInfo.Count + 1, dataTable.FeaturesInfo.Count + 1];
+      float[,,] Tmiss = new float[numberOfUniqPatterns, dataTable.FeaturesInfo.Count + 1, dataTable.FeaturesInfo.Count + 1];
       TobsMatrix = new float[dataTable.FeaturesInfo.Count + 1, dataTable.FeaturesInfo.Count + 1];
 
       for (int i = 0; i < numberOfUniqPatterns; i++)
@@ -238,8 +238,8 @@ namespace Brivodex
         {
           for (int k = 0; k < dataTable.FeaturesInfo.Count + 1; k++)
           {
-            TMatrixHat[i, MMatrix[i][j] + 1, k] = TMatrix[i, MMatrix[i][j] + 1, k];
-            TMatrixHat[i, k, MMatrix[i][j] + 1] = TMatrix[i, k, MMatrix[i][j] + 1];
+            Tmiss[i, MMatrix[i][j] + 1, k] = TMatrix[i, MMatrix[i][j] + 1, k];
+            Tmiss[i, k, MMatrix[i][j] + 1] = TMatrix[i, k, MMatrix[i][j] + 1];
           }
         }
 
@@ -247,16 +247,16 @@ namespace Brivodex
         {
           for (int k = 0; k < dataTable.FeaturesInfo.Count + 1; k++)
           {
-            intermediateMatrix[i, j, k] = TMatrix[i, j, k] - TMatrixHat[i, j, k];
+            Tobs[i, j, k] = TMatrix[i, j, k] - Tmiss[i, j, k];
             // The first pattern assigns and later ones add, so no separate clearing pass is
             // needed.
             if(i == 0)
             {
-              TobsMatrix[j, k] = intermediateMatrix[i, j, k];
+              TobsMatrix[j, k] = Tobs[i, j, k];
             }
             else
             {
-              TobsMatrix[j, k] += intermediateMatrix[i, j, k];
+              TobsMatrix[j, k] += Tobs[i, j, k];
             }
           }
         }
