@@ -25,10 +25,10 @@ namespace TutorialPrg
 				
 				TimeSpan procTimeE  = System.Diagnostics.Process.GetCurrentProcess ().UserProcessorTime;
 				DateTime realTimeE = System.DateTime.Now;
-				// Ticks are 100 ns units; dividing by 10000 gives whole milliseconds and then by
-				// 1000.0 gives seconds, so 25,000,000 ticks prints 2.5.
+				// Ticks are 100 ns units; dividing by TicksPerMillisecond gives whole milliseconds
+				// and then by 1000.0 gives seconds, so 25,000,000 ticks prints 2.5.
 				Console.WriteLine ("  Time consumed (proc/real): {0} s / {1} s",
-			                   (procTimeE.Ticks - procTimeS.Ticks) / 10000L / 1000.0, realTimeE.Subtract (realTimeS).Ticks / 10000L /1000.0);
+			                   (procTimeE.Ticks - procTimeS.Ticks) / TimeSpan.TicksPerMillisecond / 1000.0, realTimeE.Subtract (realTimeS).Ticks / TimeSpan.TicksPerMillisecond /1000.0);
 			} catch (Exception e) {
 				Console.WriteLine ("Exception: " + e.Message);
 				// The project may still be open when the test throws, so it is closed here as

@@ -219,14 +219,11 @@ namespace TutorialPrg
 
 
             //Wypisujewszystkie wartości w tablicy
-            Brivodex.IVectorEnumerator instances = (Brivodex.IVectorEnumerator)(data1 as Brivodex.IDataSet).InstanceEnumerator();
+            Brivodex.IVectorEnumerator instances = (Brivodex.IVectorEnumerator)data1.InstanceEnumerator();
             // The loop below reads this array after each GoToInstance without fetching Vector
             // again. It relies on the enumerator refilling the same array in place, so the
             // reference is taken only once, here.
             float[] vector = instances.Vector;
-            // The missing-value flags come from the same enumerator. Nothing here consults them,
-            // so a missing cell prints whatever number the vector holds.
-            bool[] miss = instances.Missing;
 
             // Targets are kept apart from the feature table. They are reached through ITargets on
             // the same set, so the loaded set must implement both interfaces or this line throws.
@@ -239,7 +236,7 @@ namespace TutorialPrg
             Brivodex.IFeature classFeatureStructureWithValues = allClassLabelsForObjects.FeatureInfo;
 
 
-            for (int instance = 0; instance < (data1 as Brivodex.IDataSet).InstanceCount; instance++)
+            for (int instance = 0; instance < data1.InstanceCount; instance++)
             {
                 // This call is what changes the contents of vector between rows. Reading vector
                 // before it would print the previous instance.
@@ -290,9 +287,8 @@ namespace TutorialPrg
 
 
             //Wypisuje wszystkie wartości w tablicy
-            Brivodex.IVectorEnumerator instances = (Brivodex.IVectorEnumerator)(data1 as Brivodex.IDataSet).InstanceEnumerator();
+            Brivodex.IVectorEnumerator instances = (Brivodex.IVectorEnumerator)data1.InstanceEnumerator();
             float[] vector = instances.Vector;
-            bool[] miss = instances.Missing;
 
             // Same reading pattern as DataPrint, but on the discretizer output. With K = 3 every
             // ordered feature is printed as one of three bin codes.
@@ -303,7 +299,7 @@ namespace TutorialPrg
             Brivodex.IFeature classFeatureStructureWithValues = allClassLabelsForObjects.FeatureInfo;
 
 
-            for (int instance = 0; instance < (data1 as Brivodex.IDataSet).InstanceCount; instance++)
+            for (int instance = 0; instance < data1.InstanceCount; instance++)
             {
                 instances.GoToInstance(instance);// wywolanie tej metody powoduje transformacje tablicy po kazdym wyswietleniu obiektu
                 for (int feature = 0; feature < data1.FeaturesCount; feature++)
@@ -680,7 +676,7 @@ namespace TutorialPrg
 		{
 			// reps becomes the repeater's Count, and coex becomes the number of machines allowed
 			// to exist at once.
-			int k = 10, reps = 10;
+			int reps = 10;
 			int coex = 100;
 
 			// Load the data
@@ -697,8 +693,6 @@ namespace TutorialPrg
       
 			// Crate the Distribution Board sub-sub-machine
 			Brivodex.ConfigBase ttddb = project.GetConfiguration("TrainTest Distribution Board");
-			
-			Brivodex.TTDistributionBoardConfig  ttddbc = (ttddb.Configuration as Brivodex.TTDistributionBoardConfig);
 			
 			// The distribution board takes its data straight from a capsule outside the repeater,
 			// not from a repeater input.
@@ -731,7 +725,7 @@ namespace TutorialPrg
 			// Add the Classification Test capsule
 			Brivodex.ConfigBase classTest = project.GetConfiguration("Classification test", "1NN Test");
 			classTest.Inputs.BindParentInput("Dataset", "Test dataset");
-			// Sibling 0 is the 1NN config added to the same subconfiguration at key 0 just below.
+			// Sibling 0 is the 1NN config added to the same subconfiguration at key 0 above.
 			classTest.Inputs.BindSiblingConfig("Classifier", 0, "Classifier");
      
 
@@ -946,7 +940,6 @@ namespace TutorialPrg
 			// Rank the features
 			Brivodex.ConfigBase fr = project.GetConfiguration("Battiti ranking");
 			Brivodex.RankingBattitiConfig rbc = (Brivodex.RankingBattitiConfig)fr.Configuration;
-			// Only the 22 best features are kept, as the existing comment says.
 			rbc.SelectionSize = 22; // number of best features to be chosen by the ranking
 			rbc.Beta = 0.5;
 			fr.Inputs.BindCapsule("Dataset", dataCapsule, "Dataset");
@@ -1288,7 +1281,7 @@ namespace TutorialPrg
             // The two series must describe the same instances in the same order for the counts to
             // pair.
             Brivodex.Query.Series s = mc.Transform(series1, series2);
-            W("McNemar of single kNN & NB", (Brivodex.Query.Series)s);
+            W("McNemar of single kNN & NB", s);
 		} 
 		
 		//-------------------------------------------------------------------------------------
