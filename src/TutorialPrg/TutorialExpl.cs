@@ -834,9 +834,9 @@ namespace TutorialPrg
 			standardization.Inputs.BindCapsule("Dataset", dataCapsule, "Dataset");
 			Brivodex.Capsule standardizationCapsule = project.Create(standardization);
 
-			Brivodex.ConfigBase nn = project.GetConfiguration("Naive Bayesian Classifier");
-			nn.Inputs.BindCapsule("Dataset", standardizationCapsule, "Dataset");
-			Brivodex.Capsule nearestNeighbour = project.Create(nn);
+			Brivodex.ConfigBase nbc = project.GetConfiguration("Naive Bayesian Classifier");
+			nbc.Inputs.BindCapsule("Dataset", standardizationCapsule, "Dataset");
+			Brivodex.Capsule nbcCapsule = project.Create(nbc);
 
 			Brivodex.ConfigBase data2 = project.GetConfiguration("GM data loader");
 			(data2.Configuration as Brivodex.DataLoaderConfig).InputFileName = dataPath + "thyroid-tes.dat";
@@ -854,7 +854,7 @@ namespace TutorialPrg
 			// The classifier was trained on standardized training data, so it must be tested on
 			// the transformed test data, not on dataCapsule2 directly.
 			classTest.Inputs.BindCapsule("Dataset", exttransCapsule, "Transformed data");
-			classTest.Inputs.BindCapsule("Classifier", nearestNeighbour, "Classifier");
+			classTest.Inputs.BindCapsule("Classifier", nbcCapsule, "Classifier");
 			Brivodex.Capsule classTestCapsule = project.Create(classTest);
 
 			project.WaitAll();
@@ -1054,10 +1054,10 @@ namespace TutorialPrg
             Brivodex.Query.Series statsRep = byRepsCs.MAP(new Brivodex.Query.BasicStatistics());
             Console.WriteLine("Accuracies in subsequent CVs {0}", statsRep.ToStringAllSeries());
 
-            byRepsCs = cvqs.Group("Fold");
-            statsRep = byRepsCs.MAP(new Brivodex.Query.BasicStatistics());
+            Brivodex.Query.Series byFoldsCs = cvqs.Group("Fold");
+            Brivodex.Query.Series statsFold = byFoldsCs.MAP(new Brivodex.Query.BasicStatistics());
             
-            Console.WriteLine("Accuracies in subsequent folds of all CVs {0}", statsRep.ToStringAllSeries());
+            Console.WriteLine("Accuracies in subsequent folds of all CVs {0}", statsFold.ToStringAllSeries());
 
         }
 		//-------------------------------------------------------------------------------------
@@ -1227,9 +1227,9 @@ namespace TutorialPrg
 
 
 			// Train Naive Bayes...
-			Brivodex.ConfigBase nnc1 = project.GetConfiguration("Naive Bayesian Classifier");
-			nnc1.Inputs.BindCapsule("Dataset", data1Capsule, "Dataset");
-			Brivodex.Capsule nnc1Capsule = project.Create(nnc1);
+			Brivodex.ConfigBase nbc = project.GetConfiguration("Naive Bayesian Classifier");
+			nbc.Inputs.BindCapsule("Dataset", data1Capsule, "Dataset");
+			Brivodex.Capsule nbcCapsule = project.Create(nbc);
 
 
 
@@ -1244,7 +1244,7 @@ namespace TutorialPrg
 
 			Brivodex.ConfigBase classTest2 = project.GetConfiguration("Classification test", "NB Test");
 			classTest2.Inputs.BindCapsule("Dataset", data2Capsule, "Dataset");
-			classTest2.Inputs.BindCapsule("Classifier", nnc1Capsule, "Classifier");
+			classTest2.Inputs.BindCapsule("Classifier", nbcCapsule, "Classifier");
 			classTest2.DeclareCommentator(new Brivodex.Query.CorrectnessCommentator());
 
 			// Both tests run on the same data2. Their per-instance correctness therefore pairs up,
@@ -1295,19 +1295,19 @@ namespace TutorialPrg
 
     		// Repeater_CVConfig gives a repeater whose subconfiguration 1 supplies "Training
     		// dataset" and "Test dataset" per fold. Count = 10 sets ten repetitions.
-    		Brivodex.ConfigBase cm = Brivodex.CITools.Repeater_CVConfig(project, dataCapsule, "Dataset");
+    		Brivodex.ConfigBase rep = Brivodex.CITools.Repeater_CVConfig(project, dataCapsule, "Dataset");
 
-			((cm.Configuration as Brivodex.RepeaterConfig).Count) = 10;
+			((rep.Configuration as Brivodex.RepeaterConfig).Count) = 10;
 
-			Brivodex.ConfigBase gdl1 = project.GetConfiguration("1NN");
-			gdl1.Inputs.BindParentInput("Dataset", "Training dataset");
+			Brivodex.ConfigBase nn = project.GetConfiguration("1NN");
+			nn.Inputs.BindParentInput("Dataset", "Training dataset");
 
             Brivodex.ConfigBase nbc = project.GetConfiguration("Naive Bayesian Classifier");
             nbc.Inputs.BindParentInput("Dataset", "Training dataset");
 
 			Brivodex.ConfigBase ct1 = project.GetConfiguration("Classification test", "1NN Test");
 			ct1.Inputs.BindParentInput("Dataset", "Test dataset");
-			// Sibling 0 is gdl1, added at key 0 below.
+			// Sibling 0 is nn, added at key 0 below.
 			ct1.Inputs.BindSiblingConfig("Classifier", 0, "Classifier");
 			ct1.DeclareCommentator(new Brivodex.Query.CorrectnessCommentator());
 
@@ -1318,23 +1318,23 @@ namespace TutorialPrg
 			ct2.DeclareCommentator(new Brivodex.Query.CorrectnessCommentator());
 
 
-			cm.Subconfigurations[1].Subconfigurations.Add(0, gdl1);
-            cm.Subconfigurations[1].Subconfigurations.Add(1, nbc);
-			cm.Subconfigurations[1].Subconfigurations.Add(2, ct1);
-			cm.Subconfigurations[1].Subconfigurations.Add(3, ct2);
+			rep.Subconfigurations[1].Subconfigurations.Add(0, nn);
+            rep.Subconfigurations[1].Subconfigurations.Add(1, nbc);
+			rep.Subconfigurations[1].Subconfigurations.Add(2, ct1);
+			rep.Subconfigurations[1].Subconfigurations.Add(3, ct2);
 
 			
 
 
-			Brivodex.Capsule cmCapsule = project.Create(cm);
+			Brivodex.Capsule repCapsule = project.Create(rep);
 			// Waits for this capsule only, before the query reads its tree.
-			cmCapsule.WaitFor();
+			repCapsule.WaitFor();
 
 
 
 
 			Brivodex.Query.Query q = new Brivodex.Query.Query();
-			q.Root = cmCapsule;
+			q.Root = repCapsule;
 
 			// Apply "simultaneous map" in groups of series; and unpack
 			q.AddMachineConfig(ct1, ct2);
