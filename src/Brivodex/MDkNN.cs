@@ -94,19 +94,19 @@ namespace Brivodex
 		}
 	
 		/// <summary>
-		/// Builds neighbours for record jj among the other records that hold feature ii, sorted
-		/// nearest first. The squared Euclidean distance leaves out feature ii and every feature
-		/// missing in either record.
+		/// Builds neighbours for record entry among the other records that hold the given feature,
+		/// sorted nearest first. The squared Euclidean distance leaves out that feature and every
+		/// feature missing in either record.
 		/// </summary>
-		public void fillDistanceTableFor (int jj, int ii)
+		public void fillDistanceTableFor (int entry, int feature)
 		{
 			distList.Clear ();
 			for (int i = 0; i < dataTable.InstanceCount; i++) {
 				float distance = 0.0F;
-				if (i != jj && !missings [i, ii]) {
+				if (i != entry && !missings [i, feature]) {
 					for (int j = 0; j < dataTable.FeaturesInfo.Count; j++) {
-						if (j != ii && !missings [i, j] && !missings [jj, j])
-							distance += (values [i, j] - values [jj, j]) * (values [i, j] - values [jj, j]);
+						if (j != feature && !missings [i, j] && !missings [entry, j])
+							distance += (values [i, j] - values [entry, j]) * (values [i, j] - values [entry, j]);
 					}
 					// With weighting on, a zero distance counts as 1e-30, so an identical record
 					// outweighs the rest and the weight stays finite.
