@@ -26,8 +26,7 @@ namespace Brivodex
 
         public object Clone ()
         {
-            MDDataAugmentationConfig t = new MDDataAugmentationConfig ();
-            return t;
+            return new MDDataAugmentationConfig ();
         }
     }
 }

@@ -21,9 +21,7 @@ namespace Brivodex
 		/// </summary>
 		public object Clone()
 		{
-			MDExpectationMaximizationConfig clone = new MDExpectationMaximizationConfig ();
-
-			return clone;
+			return new MDExpectationMaximizationConfig ();
 		}
 	}
 }

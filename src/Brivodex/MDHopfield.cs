@@ -16,8 +16,7 @@ namespace Brivodex
 
     public object Clone()
     {
-      MDHopfieldConfig C = new MDHopfieldConfig();
-      return C;
+      return new MDHopfieldConfig();
     }
   }
 

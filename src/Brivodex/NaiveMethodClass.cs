@@ -17,8 +17,7 @@ namespace Brivodex
 
 		public object Clone ()
 		{
-			MDNaiveMethodClassConfig t = new MDNaiveMethodClassConfig ();
-			return t;
+			return new MDNaiveMethodClassConfig ();
 		}
 		#region Private fields
 		
