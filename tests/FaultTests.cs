@@ -99,8 +99,9 @@ namespace Tests
 			MDkNNConfig knn = new MDkNNConfig { count = 3, distanceWeight = true };
 			MDMissingGenConfig gen = new MDMissingGenConfig { LossRate = 30 };
 			MDNaiveMethodConfig naive = new MDNaiveMethodConfig { AnalyzeStyle = AnalyzeStyle.acrossFeatures };
-			Assert.Equal(3, ((MDkNNConfig)knn.Clone()).count);
-			Assert.True(((MDkNNConfig)knn.Clone()).distanceWeight);
+			MDkNNConfig knnClone = (MDkNNConfig)knn.Clone();
+			Assert.Equal(3, knnClone.count);
+			Assert.True(knnClone.distanceWeight);
 			Assert.Equal(30, ((MDMissingGenConfig)gen.Clone()).LossRate);
 			Assert.Equal(AnalyzeStyle.acrossFeatures, ((MDNaiveMethodConfig)naive.Clone()).AnalyzeStyle);
 		}
